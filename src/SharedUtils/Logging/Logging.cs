@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 
@@ -287,6 +288,160 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
             if (m_Disposed)
             {
                 throw new ObjectDisposedException(ObjectName);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Levels are bit flags, so a configured level can hold several of them. All holds every
+    /// level, and Serious holds Error and Fatal.
+    /// </summary>
+    [Flags]
+    public enum LogLevel
+    {
+        None = 0,
+        Verbose = 1,
+        Debug = 2,
+        Trace = 4,
+        Information = 8,
+        Warning = 16,
+        Error = 32,
+        Fatal = 64,
+        All = Verbose | Debug | Trace | Information | Warning | Error | Fatal,
+        Serious = Error | Fatal
+    }
+
+    /// <summary>
+    /// A sink in Logger.Loggers. It gets each entry already formatted and filters on its own Level.
+    /// </summary>
+    public interface ILogger
+    {
+        LogLevel Level { get; set; }
+
+        void Log(LogLevel level, string productName, string component, string message);
+    }
+
+    /// <summary>
+    /// Filters and formats every entry, then hands it with the product name to each sink in
+    /// Loggers. Initialize sets the product name and the level; until then nothing is written.
+    /// </summary>
+    [DebuggerNonUserCode]
+    public static class Logger
+    {
+        private static readonly List<ILogger> s_Loggers = new List<ILogger>();
+        private static string s_ProductName;
+        private static LogLevel s_Level;
+
+        public static void Initialize(string productName, LogLevel level)
+        {
+            s_ProductName = productName;
+            s_Level = level;
+        }
+
+        public static List<ILogger> Loggers
+        {
+            get { return s_Loggers; }
+        }
+
+        /// <summary>
+        /// Hands out a logger that tags every entry with the given component name.
+        /// </summary>
+        public static ComponentLogger GetComponentLogger(string component)
+        {
+            return new ComponentLogger(component);
+        }
+
+        #region Public Methods
+
+        public static void Log(LogLevel level, string component, string message, params object[] args)
+        {
+            Write(level, component, null, message, args);
+        }
+
+        public static void Log(LogLevel level, string component, Exception e)
+        {
+            Write(level, component, e, null, null);
+        }
+
+        public static void Log(LogLevel level, string component, Exception e, string message, params object[] args)
+        {
+            Write(level, component, e, message, args);
+        }
+
+        public static void LogDebug(string component, string message, params object[] args)
+        {
+            Log(LogLevel.Debug, component, message, args);
+        }
+
+        public static void LogDebug(string component, Exception e, string message)
+        {
+            Log(LogLevel.Debug, component, e, message);
+        }
+
+        public static void LogInformation(string component, string message, params object[] args)
+        {
+            Log(LogLevel.Information, component, message, args);
+        }
+
+        public static void LogInformation(string component, Exception e, string message)
+        {
+            Log(LogLevel.Information, component, e, message);
+        }
+
+        public static void LogWarning(string component, string message, params object[] args)
+        {
+            Log(LogLevel.Warning, component, message, args);
+        }
+
+        public static void LogWarning(string component, Exception e, string message)
+        {
+            Log(LogLevel.Warning, component, e, message);
+        }
+
+        public static void LogError(string component, string message, params object[] args)
+        {
+            Log(LogLevel.Error, component, message, args);
+        }
+
+        public static void LogError(string component, Exception e, string message)
+        {
+            Log(LogLevel.Error, component, e, message);
+        }
+
+        public static void LogFatal(string component, string message, params object[] args)
+        {
+            Log(LogLevel.Fatal, component, message, args);
+        }
+
+        public static void LogFatal(string component, Exception e, string message)
+        {
+            Log(LogLevel.Fatal, component, e, message);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// An entry that shares no bit with the level is dropped before any formatting. Only a
+        /// message with args goes through string.Format, so a plain message may hold braces. The
+        /// exception's ToString() follows the message.
+        /// </summary>
+        private static void Write(LogLevel level, string component, Exception e, string message, object[] args)
+        {
+            if ((s_Level & level) == 0)
+            {
+                return;
+            }
+            if (args != null && args.Length > 0)
+            {
+                message = string.Format(message, args);
+            }
+            if (e != null)
+            {
+                message = message == null ? e.ToString() : message + " " + e;
+            }
+            foreach (var logger in s_Loggers.ToArray())
+            {
+                logger.Log(level, s_ProductName, component, message);
             }
         }
     }
