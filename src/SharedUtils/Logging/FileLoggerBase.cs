@@ -327,7 +327,7 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
                     try
                     {
                         var length = file.Length;
-                        File.Delete(Path.Combine(LogFolder, file.Name));
+                        File.Delete(file.Name);
                         size -= length;
                     }
                     catch (Exception)
