@@ -45,7 +45,7 @@ namespace ZalriLio.Logging.Tests
                 log.LogFatal(new Exception("e2"), "with {0}", "args");
 
                 Assert.Equal(new[] { "{kept} as is", "formatted 7", "System.Exception: e1", "with args System.Exception: e2" },
-                    LogFile.ReadLines(scope.File.Filename).Select(line => line.Split('|')[4]));
+                    LogFile.Messages(scope.File.Filename));
             }
         }
     }

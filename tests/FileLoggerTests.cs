@@ -8,11 +8,6 @@ namespace ZalriLio.Logging.Tests
 {
     public class FileLoggerTests
     {
-        private static string[] Messages(string path)
-        {
-            return LogFile.ReadLines(path).Select(line => line.Split('|')[4]).ToArray();
-        }
-
         private static string MakeFile(string folder, string name, int length, DateTime lastWriteTimeUtc)
         {
             var path = Path.Combine(folder, name);
@@ -38,8 +33,8 @@ namespace ZalriLio.Logging.Tests
                 logger.Log(LogLevel.Information, "Roll", "C", "entry 101");
 
                 Assert.NotEqual(first, logger.Filename);
-                Assert.Equal(99, Messages(first).Length);
-                Assert.Equal(new[] { "entry 100", "entry 101" }, Messages(logger.Filename));
+                Assert.Equal(99, LogFile.Messages(first).Length);
+                Assert.Equal(new[] { "entry 100", "entry 101" }, LogFile.Messages(logger.Filename));
             }
             Directory.Delete(folder, true);
         }
@@ -113,8 +108,8 @@ namespace ZalriLio.Logging.Tests
             logger.Flush();
 
             Assert.NotEqual(first, logger.Filename);
-            Assert.Equal(new[] { "one" }, Messages(first));
-            Assert.Equal(new[] { "two" }, Messages(logger.Filename));
+            Assert.Equal(new[] { "one" }, LogFile.Messages(first));
+            Assert.Equal(new[] { "two" }, LogFile.Messages(logger.Filename));
             Assert.Throws<IOException>(() => new FileStream(logger.Filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose());
 
             logger.Dispose();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 using ZalriLio.Logging.SharedUtilsLog;
 using ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging;
@@ -28,6 +29,14 @@ namespace ZalriLio.Logging.Tests
                 }
             }
             return lines.ToArray();
+        }
+
+        /// <summary>
+        /// The message field of each line.
+        /// </summary>
+        public static string[] Messages(string path)
+        {
+            return ReadLines(path).Select(line => line.Split('|')[4]).ToArray();
         }
 
         public static string NewFolder()
