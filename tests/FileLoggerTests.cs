@@ -100,6 +100,8 @@ namespace ZalriLio.Logging.Tests
         {
             var folder = LogFile.NewFolder();
             var logger = new FileLogger(folder, LogLevel.All);
+            // Before any entry no file is open, and Flush has nothing to do.
+            logger.Flush();
             logger.Log(LogLevel.Information, "New", "C", "one");
             var first = logger.Filename;
 

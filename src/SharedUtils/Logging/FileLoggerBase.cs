@@ -81,9 +81,16 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// Does nothing while no file is open: before the first entry, after a failed Initialize
+        /// or after Dispose.
+        /// </summary>
         public void Flush()
         {
-            m_FileStream.Flush();
+            if (m_FileStream != null)
+            {
+                m_FileStream.Flush();
+            }
         }
 
         protected abstract string FileExtension { get; }
@@ -166,8 +173,8 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
                 return;
             }
 
-            // Only the day of the month is compared.
-            if (!m_Initialized || m_DateInitialized.Day != DateTime.Now.Day)
+            // The whole date is compared, so the same day of a later month also starts a new file.
+            if (!m_Initialized || m_DateInitialized.Date != DateTime.Now.Date)
             {
                 Initialize(productName);
             }
