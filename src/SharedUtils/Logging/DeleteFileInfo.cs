@@ -10,14 +10,14 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
     {
         private readonly DateTime m_LastWriteTime;
 
-        internal DeleteFileInfo(string fileName, long length, DateTime lastWriteTime)
+        internal DeleteFileInfo(string filePath, long length, DateTime lastWriteTime)
         {
-            Name = fileName;
+            FilePath = filePath;
             Length = length;
             m_LastWriteTime = lastWriteTime;
         }
 
-        internal string Name { get; private set; }
+        internal string FilePath { get; private set; }
         internal long Length { get; private set; }
 
         #region Implementation of IComparable<in DeleteFileInfo>

@@ -334,7 +334,7 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
                     try
                     {
                         var length = file.Length;
-                        File.Delete(file.Name);
+                        File.Delete(file.FilePath);
                         size -= length;
                     }
                     catch (Exception)
