@@ -50,8 +50,7 @@ namespace ZalriLio.Logging.SharedUtilsLog
         {
             Logger.Initialize(Process.GetCurrentProcess().ProcessName, s_Level);
 
-            var file = new FileLogger(s_Level);
-            Logger.Loggers.Add(file);
+            Logger.Loggers.Add(new FileLogger(s_Level));
         }
 
         public SharedUtilsLog(string componentName)

@@ -81,7 +81,7 @@ namespace ZalriLio.Logging.SharedUtilsLog
         /// <summary>
         /// Forwards to SharedUtilsLog.Level, whose setter also updates every registered logger.
         /// </summary>
-        public SharedUtils.Logging.LogLevel Level
+        public LogLevel Level
         {
             get
             {

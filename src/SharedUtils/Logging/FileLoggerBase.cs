@@ -306,7 +306,7 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
         internal static long ConvertToLong(uint lowWord, uint highWord)
         {
             // Joins two 32-bit halves: low 1 and high 2 give 2 << 32 | 1 = 8,589,934,593.
-            return (long)lowWord | ((long)highWord << 32);
+            return lowWord | ((long)highWord << 32);
         }
 
         /// <summary>
@@ -333,9 +333,8 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
                     }
                     try
                     {
-                        var length = file.Length;
                         File.Delete(file.FilePath);
-                        size -= length;
+                        size -= file.Length;
                     }
                     catch (Exception)
                     {
