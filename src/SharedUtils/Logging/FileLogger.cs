@@ -73,7 +73,7 @@ namespace ZalriLio.Logging.SharedUtilsLog.SharedUtils.Logging
                         m_Stream.Write('|');
 
                         // Level names are padded to 7 characters so the columns line up. Combined
-                        // flag values fall to the blank default.
+                        // flag values other than All and Serious fall to the blank default.
                         switch (level)
                         {
                             case LogLevel.None:
